@@ -1,0 +1,180 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using WindowsForms_event;
+
+namespace WindowsForms_Maintenance
+{
+    public class FormMaintenance : Form
+    {
+        private IContainer components = (IContainer) null;
+        private Button buttonBack;
+        private Button buttonCancel;
+        private Button buttonNext;
+        private PictureBox pictureBox1;
+        private Label dialogBoldDescription;
+        private Label dialogDescription;
+        private RadioButton radioButtonInstall;
+        private RadioButton radioButtonUninstall;
+
+        public FormMaintenance()
+        {
+            this.InitializeComponent();
+        }
+
+        //  –––––– if next/cancel button is clicked the dialog should be hiden and the next showned
+        private void buttonNext_Click(object sender, EventArgs e)
+        {
+            if (this.radioButtonUninstall.Checked)
+                Program.nextDialog = Program.NextDialog.UninstallApplications;
+            else
+                Program.nextDialog = Program.NextDialog.DestinationFolder;
+            Program.currentDialogPosition = this.Location;
+            this.Close();
+        }
+
+        private void buttonCancel_Click(object sender, EventArgs e)
+        {
+            Program.nextDialog = Program.NextDialog.Finished;
+            Program.currentDialogPosition = this.Location;
+            this.Close();
+        }
+
+        private void buttonBack_Click(object sender, EventArgs e)
+        {
+            Program.nextDialog = Program.NextDialog.LicenseAgreement;
+            Program.currentDialogPosition = this.Location;
+            this.Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.components != null)
+                this.components.Dispose();
+            base.Dispose(disposing);
+        }
+
+        //  –––––– Code for installer Form
+
+        private void InitializeComponent()
+        {
+            this.buttonBack = new Button();
+            this.buttonCancel = new Button();
+            this.buttonNext = new Button();
+            this.dialogBoldDescription = new Label();
+            this.dialogDescription = new Label();
+            this.pictureBox1 = new PictureBox();
+            this.radioButtonInstall = new RadioButton();
+            this.radioButtonUninstall = new RadioButton();
+            ((ISupportInitialize) this.pictureBox1).BeginInit();
+            this.SuspendLayout();
+            //
+            // buttonBack
+            //
+            this.buttonBack.Location = new Point(256, 326);
+            this.buttonBack.Name = "buttonBack";
+            this.buttonBack.Size = new Size(75, 23);
+            this.buttonBack.TabIndex = 3;
+            this.buttonBack.Text = "< Back";
+            this.buttonBack.UseVisualStyleBackColor = true;
+            this.buttonBack.Click += new EventHandler(this.buttonBack_Click);
+            //
+            // buttonCancel
+            //
+            this.buttonCancel.Location = new Point(418, 326);
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.Size = new Size(75, 23);
+            this.buttonCancel.TabIndex = 2;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new EventHandler(this.buttonCancel_Click);
+            //
+            // buttonNext
+            //
+            this.buttonNext.Location = new Point(337, 326);
+            this.buttonNext.Name = "buttonNext";
+            this.buttonNext.Size = new Size(75, 23);
+            this.buttonNext.TabIndex = 1;
+            this.buttonNext.Text = "Next >";
+            this.buttonNext.UseVisualStyleBackColor = true;
+            this.buttonNext.Click += new EventHandler(this.buttonNext_Click);
+            //
+            // dialogBoldDescription
+            //
+            this.dialogBoldDescription.AutoSize = true;
+            this.dialogBoldDescription.BackColor = SystemColors.Window;
+            this.dialogBoldDescription.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, (byte) 0);
+            this.dialogBoldDescription.Location = new Point(13, 8);
+            this.dialogBoldDescription.Name = "dialogBoldDescription";
+            this.dialogBoldDescription.Size = new Size(121, 13);
+            this.dialogBoldDescription.TabIndex = 5;
+            this.dialogBoldDescription.Text = "Program Maintenance";
+            //
+            // dialogDescription
+            //
+            this.dialogDescription.AutoSize = true;
+            this.dialogDescription.BackColor = SystemColors.Window;
+            this.dialogDescription.Location = new Point(42, 32);
+            this.dialogDescription.Name = "dialogDescription";
+            this.dialogDescription.Size = new Size(252, 13);
+            this.dialogDescription.TabIndex = 6;
+            this.dialogDescription.Text = "Install, upgrade or uninstall the installed applications.";
+            //
+            // pictureBox1
+            //
+            this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
+            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.Location = new Point(0, 0);
+            this.pictureBox1.Name = "pictureBox1";
+            this.pictureBox1.Size = new Size(518, 57);
+            this.pictureBox1.TabIndex = 4;
+            this.pictureBox1.TabStop = false;
+            //
+            // radioButtonInstall
+            //
+            this.radioButtonInstall.AutoSize = true;
+            this.radioButtonInstall.Checked = true;
+            this.radioButtonInstall.Location = new Point(45, 87);
+            this.radioButtonInstall.Name = "radioButtonInstall";
+            this.radioButtonInstall.Size = new Size(198, 17);
+            this.radioButtonInstall.TabIndex = 7;
+            this.radioButtonInstall.TabStop = true;
+            this.radioButtonInstall.Text = "Install new applications or upgrade";
+            this.radioButtonInstall.UseVisualStyleBackColor = true;
+            //
+            // radioButtonUninstall
+            //
+            this.radioButtonUninstall.AutoSize = true;
+            this.radioButtonUninstall.Location = new Point(45, 120);
+            this.radioButtonUninstall.Name = "radioButtonUninstall";
+            this.radioButtonUninstall.Size = new Size(138, 17);
+            this.radioButtonUninstall.TabIndex = 8;
+            this.radioButtonUninstall.Text = "Uninstall applications";
+            this.radioButtonUninstall.UseVisualStyleBackColor = true;
+            //
+            // FormMaintenance
+            //
+            this.AutoScaleDimensions = new SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(510, 360);
+            this.Controls.Add((Control) this.radioButtonUninstall);
+            this.Controls.Add((Control) this.radioButtonInstall);
+            this.Controls.Add((Control) this.dialogDescription);
+            this.Controls.Add((Control) this.dialogBoldDescription);
+            this.Controls.Add((Control) this.pictureBox1);
+            this.Controls.Add((Control) this.buttonBack);
+            this.Controls.Add((Control) this.buttonCancel);
+            this.Controls.Add((Control) this.buttonNext);
+            this.MaximumSize = new Size(526, 398);
+            this.MinimumSize = new Size(526, 398);
+            this.Name = "FormMaintenance";
+            this.SizeGripStyle = SizeGripStyle.Hide;
+            this.StartPosition = FormStartPosition.Manual;
+            this.Text = "MELVENIX Software PipelineTools Installer";
+            ((ISupportInitialize) this.pictureBox1).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}
