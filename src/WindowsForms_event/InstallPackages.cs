@@ -180,12 +180,6 @@ namespace WindowsForms_event
         /// </summary>
         public static void setCheckStateFromListOfPreselectedApps()
         {
-            // Preselection is skipped when the install is driven from the command line.
-            if (Program.CommandArguments.bINSTALL_APPLICATION)
-            {
-                return;
-            }
-
             foreach (InstallPackages packages in Program.appConfig.MELVENIXInstPkgs)
             {
                 if (Program.appConfig.preselectedProducts.Contains(packages.productName, StringComparer.InvariantCultureIgnoreCase))
@@ -427,7 +421,7 @@ namespace WindowsForms_event
         /// </summary>
         public void getUpgradeStatus()
         {
-            if (instnewPackage == null ||
+            if (instnewPackage.Count == 0 ||
                 (Environment.Is64BitOperatingSystem == false && this.product64bitsProp.CompareTo(prod64bitsProp._64bitsOnly)==0))
             {
                 this.nodeProp.disabled = true;
@@ -465,21 +459,20 @@ namespace WindowsForms_event
                     foreach (InstallPackage packageIN in installedPackages)
                     {
                         // Same version with a different package code marks a minor upgrade, which
-                        // is preselected. Equal versions make the CompareTo tests that follow both
-                        // false whenever versionInThisSetup is this package's version.
+                        // is preselected.
                         if (packageNew.ProductVersion == packageIN.ProductVersion &&
                               packageNew.PackageCodeInThisSetup != packageIN.PackageCodeInThisSetup)
                         {
                             this.nodeProp.productMinorUpgrade = true;
                             this.nodeProp._checked = true;
-                            if (packageIN.ProductVersion.CompareTo(versionInThisSetup) > 0)
-                            {
-                                thisIsANewerVersion = true;
-                            }
-                            if (packageIN.ProductVersion.CompareTo(versionInThisSetup) < 0)
-                            {
-                                oldVersionExists = true;
-                            }
+                        }
+                        if (packageIN.ProductVersion.CompareTo(versionInThisSetup) > 0)
+                        {
+                            thisIsANewerVersion = true;
+                        }
+                        if (packageIN.ProductVersion.CompareTo(versionInThisSetup) < 0)
+                        {
+                            oldVersionExists = true;
                         }
                     }
                     if (oldVersionExists && !thisIsANewerVersion)

@@ -183,10 +183,10 @@ namespace WindowsForms_event {
                                 }
                                 else {
                                     bINSTALL_APPLICATION = true;
-                                    // Stores the name as typed, only trimmed when compared, so the
-                                    // same product in another case can be added twice.
-                                    if (!appConfig.preselectedProducts.Contains(parsedName)) {
-                                        appConfig.preselectedProducts.Add(parsedName);
+                                    // Stores the name trimmed, as typed otherwise, so the same
+                                    // product in another case can be added twice.
+                                    if (!appConfig.preselectedProducts.Contains(parsedName.Trim())) {
+                                        appConfig.preselectedProducts.Add(parsedName.Trim());
                                     }
                                 }
                             }

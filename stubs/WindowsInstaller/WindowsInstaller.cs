@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -40,16 +41,10 @@ namespace WindowsInstaller
 
         public StringList get_RelatedProducts(string upgradeCode)
         {
-            StringList list = new StringList();
             string folder = Products.Folder;
-            foreach (string file in Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0])
-            {
-                string code = Path.GetFileName(file);
-                if (upgradeCode.Equals(Products.Get(Products.Read(code), "UpgradeCode"), StringComparison.OrdinalIgnoreCase))
-                {
-                    list.Items.Add(code);
-                }
-            }
+            StringList list = new StringList();
+            list.Items.AddRange((Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0]).Select(Path.GetFileName)
+                .Where(code => upgradeCode.Equals(Products.Get(Products.Read(code), "UpgradeCode"), StringComparison.OrdinalIgnoreCase)));
             return list;
         }
 
@@ -244,24 +239,14 @@ namespace WindowsInstaller
             {
                 return null;
             }
-            Dictionary<string, string> product = new Dictionary<string, string>();
-            foreach (string line in File.ReadAllLines(file))
-            {
-                string[] pair = line.Split(new[] { '=' }, 2);
-                product[pair[0]] = pair.Length > 1 ? pair[1] : "";
-            }
-            return product;
+            return File.ReadAllLines(file).Select(line => line.Split(new[] { '=' }, 2))
+                .ToDictionary(pair => pair[0], pair => pair.Length > 1 ? pair[1] : "");
         }
 
         internal static void Write(string productCode, Dictionary<string, string> product)
         {
-            List<string> lines = new List<string>();
-            foreach (KeyValuePair<string, string> pair in product)
-            {
-                lines.Add(pair.Key + "=" + pair.Value);
-            }
             Directory.CreateDirectory(Folder);
-            File.WriteAllLines(FileOf(productCode), lines);
+            File.WriteAllLines(FileOf(productCode), product.Select(pair => pair.Key + "=" + pair.Value));
         }
 
         internal static string Get(Dictionary<string, string> product, string key)
