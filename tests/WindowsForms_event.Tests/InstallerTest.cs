@@ -32,6 +32,14 @@ namespace WindowsForms_event.Tests
         readonly string workFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         readonly List<string> mediaFolders = new List<string>();
 
+        /// <summary>
+        /// A folder for packages that are not on the media.
+        /// </summary>
+        internal string OffMedia
+        {
+            get { return Path.Combine(workFolder, "OffMedia"); }
+        }
+
         public InstallerTest()
         {
             if (!Environment.GetEnvironmentVariable("PATH").StartsWith(MediaFolder))
@@ -113,16 +121,26 @@ namespace WindowsForms_event.Tests
 
         /// <summary>
         /// Runs show, which opens modal windows, and hands each window that opens to answer, which
-        /// closes it; a message box is closed here and its text kept in messages.
+        /// closes it; a message box is closed here and its text kept in messages. After 30 seconds
+        /// every window is closed and "timed out" kept, so that a window left open fails the test;
+        /// what answer throws closes its window and is thrown again here.
         /// </summary>
         internal void Answer(Action show, Action<Form> answer)
         {
             List<Form> answered = new List<Form>();
+            Exception failure = null;
+            DateTime deadline = DateTime.Now.AddSeconds(30);
             using (Timer timer = new Timer())
             {
                 timer.Interval = 200;
                 timer.Tick += (sender, e) =>
                 {
+                    if (DateTime.Now > deadline)
+                    {
+                        messages.Add("timed out");
+                        Application.OpenForms.Cast<Form>().ToList().ForEach(o => o.Close());
+                        return;
+                    }
                     foreach (Form form in Application.OpenForms.Cast<Form>().Where(o => o.Visible && !answered.Contains(o)).ToList())
                     {
                         answered.Add(form);
@@ -134,12 +152,24 @@ namespace WindowsForms_event.Tests
                         }
                         else
                         {
-                            answer(form);
+                            try
+                            {
+                                answer(form);
+                            }
+                            catch (Exception exc)
+                            {
+                                failure = exc;
+                                form.Close();
+                            }
                         }
                     }
                 };
                 timer.Start();
                 show();
+            }
+            if (failure != null)
+            {
+                throw failure;
             }
         }
 
