@@ -46,6 +46,9 @@ namespace WindowsForms_event.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", MediaFolder + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             }
+            // Mono starts an msiexec.exe it finds in the current folder (xunit's is the media) by
+            // its relative name, which fails in the package's working folder.
+            Environment.CurrentDirectory = Path.GetTempPath();
             Directory.CreateDirectory(workFolder);
             Environment.SetEnvironmentVariable("WINDOWS_INSTALLER_PRODUCTS", Path.Combine(workFolder, "Products"));
             Program.appConfig = new applicationConfigs();

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using Microsoft.Win32;
 using Xunit;
@@ -50,6 +51,24 @@ namespace WindowsForms_event.Tests
                     sessionManager.DeleteValue("PendingFileRenameOperations");
                 }
             }
+        }
+
+        [Fact]
+        public void TheCommandLineNamesProductsAndOptions()
+        {
+            Program.CommandArguments = new Program.commandArguments(new[] { "INSTALL_APPLICATION=fatfree, PET", "SKIP_REBOOT_CHECK", "APPLICATIONS_DISPLAYOPTION=/qn" });
+            Package("FatFree", FatFree, "2.0", "FatFree 2.0");
+            Package("PET", PET, "2.0", "PET 2.0");
+            ReadMediaAndInstalled();
+            InstallPackages.setCheckStateFromListOfPreselectedApps();
+
+            Assert.True(Program.CommandArguments.bINSTALL_APPLICATION);
+            Assert.False(Program.CommandArguments.bDoRebootCheck);
+            Assert.Equal(new[] { "FatFree", "PET" }, Program.JobsInQueueQ._jobInQueue.Select(o => o.productName).ToArray());
+            Assert.EndsWith(" /qn", Product("PET").setupCommands().Last().Arguments);
+
+            Answer(() => Assert.False(new Program.commandArguments(new[] { "INSTALL_APPLICATION=FatFree,Genie" }).bOnlyValidArguments));
+            Assert.StartsWith("Command argument not valid: INSTALL_APPLICATION=FatFree,Genie", Assert.Single(messages));
         }
     }
 }
