@@ -22,8 +22,7 @@ namespace WindowsForms_ApplicationsSelections
         {
             productGroupName = name;
             productGroupDescription = description;
-            // The wizard preselects every application, so a group starts checked and the first
-            // click on it clears its products.
+            // Every application is preselected unless INSTALL_APPLICATION names some: a group starts checked, its first click clears it.
             _checked = true;
             TreeNode groupNode = treeView.Nodes.Add(name);
             foreach (string product in products)

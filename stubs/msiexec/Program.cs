@@ -20,7 +20,7 @@ namespace msiexec
                 {
                     installDir = args[i].Substring(11);
                 }
-                else if (!args[i].StartsWith("/q", StringComparison.OrdinalIgnoreCase) && args[i].IndexOf('=') <= 0)
+                else if (!args[i].StartsWith("/") && args[i].IndexOf('=') <= 0)
                 {
                     mode = "";
                 }

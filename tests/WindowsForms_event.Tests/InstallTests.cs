@@ -31,6 +31,7 @@ namespace WindowsForms_event.Tests
         [Fact]
         public void AChosenProductIsInstalled()
         {
+            Program.CommandArguments = new Program.commandArguments(new[] { "APPLICATIONS_DISPLAYOPTION=/passive" });
             Package("FatFree", FatFree, "2.0", "FatFree 2.0");
             ReadMediaAndInstalled();
             using (FormApplicationsSelections page = new FormApplicationsSelections())

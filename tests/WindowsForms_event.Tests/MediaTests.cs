@@ -85,7 +85,7 @@ namespace WindowsForms_event.Tests
         [Fact]
         public void MissingPrerequisitesAreInstalled()
         {
-            string missing = Package("Redists", Guid.NewGuid().ToString("B"), "1.0", "Runtime A", "{0C000000-0000-0000-0000-000000000001}");
+            Package("Redists", Guid.NewGuid().ToString("B"), "1.0", "Runtime A", "{0C000000-0000-0000-0000-000000000001}");
             Msiexec("/i", Package("Redists", Guid.NewGuid().ToString("B"), "1.0", "Runtime B", "{0C000000-0000-0000-0000-000000000002}"), "INSTALLDIR=/opt/RuntimeB");
 
             Assert.Equal(0, Program.appConfig.InitMELVENIXRedistPackages());

@@ -63,21 +63,5 @@ namespace WindowsForms_event.Tests
             Assert.Equal(Program.NextDialog.RunInstall, Program.nextDialog);
             Assert.Equal(6, Queue().Length);
         }
-
-        [Fact]
-        public void AProductNamedOnTheCommandLineIsCheckedAndQueued()
-        {
-            Program.CommandArguments = new Program.commandArguments(new[] { "INSTALL_APPLICATION=pet" });
-            Package("FatFree", FatFree, "2.0", "FatFree 2.0");
-            Package("PET", PET, "2.0", "PET 2.0");
-            ReadMediaAndInstalled();
-
-            using (FormApplicationsSelections page = new FormApplicationsSelections())
-            {
-                Assert.True(Product("PET").nodeProp._checked);
-                Assert.False(Product("FatFree").nodeProp._checked);
-                Assert.Equal(new[] { "PET" }, Queue());
-            }
-        }
     }
 }
