@@ -86,10 +86,10 @@ namespace WindowsForms_DestinationFolders
             if (dialogResult != DialogResult.OK)
                 return;
 
-            // FolderBrowserDialog returns the path without a trailing separator, so one is
-            // appended; the stored root always ends in "\\" and the label below shows that same
-            // string.
-            Program.appConfig.destinationFolders.selectedRootFolder32Bits = this.folderBrowserDestFolder32bits.SelectedPath + "\\";
+            // FolderBrowserDialog returns a drive root with its trailing separator and any other
+            // folder without, so the path is trimmed and one appended; the stored root always
+            // ends in a single "\\" and the label below shows that same string.
+            Program.appConfig.destinationFolders.selectedRootFolder32Bits = this.folderBrowserDestFolder32bits.SelectedPath.TrimEnd('\\') + "\\";
             this.destinationFolderPath32bits.Text = Program.appConfig.destinationFolders.selectedRootFolder32Bits;
             this.label32bitsSelectedFolderStatus.Text = FormDestinationFolders.DisplayNoOfInstalledProductsUsingThisRoot(Program.appConfig.destinationFolders.isSelectedRootFolder32BitsDefault(), Program.appConfig.destinationFolders.noOfInstalledProductsUsingSelected32bitsFolder());
         }
@@ -122,7 +122,7 @@ namespace WindowsForms_DestinationFolders
             if (dialogResult != DialogResult.OK)
                 return;
 
-            Program.appConfig.destinationFolders.selectedRootFolder64Bits = this.folderBrowserDestFolder64bits.SelectedPath + "\\";
+            Program.appConfig.destinationFolders.selectedRootFolder64Bits = this.folderBrowserDestFolder64bits.SelectedPath.TrimEnd('\\') + "\\";
             this.destinationFolderPath64bits.Text = Program.appConfig.destinationFolders.selectedRootFolder64Bits;
             this.label64bitsSelectedFolderStatus.Text = FormDestinationFolders.DisplayNoOfInstalledProductsUsingThisRoot(Program.appConfig.destinationFolders.isSelectedRootFolder64BitsDefault(), Program.appConfig.destinationFolders.noOfInstalledProductsUsingSelected64bitsFolder());
         }

@@ -541,7 +541,7 @@ namespace WindowsForms_event
                         {
                             Program.SesamExplorerToolTipText = "One version of Sesam Explorer is already installed. Upgrade is not possible.";
                             nodeProp.installed = true;
-                            instnewPackage.Find(o =>
+                            findPackages = instnewPackage.Find(o =>
                                 o.ProductVersion == installedPackageCurrent.ProductVersion);
                             if (findPackages != null)
                             {

@@ -39,10 +39,8 @@ namespace WindowsForms_event {
                         foreach (var newFolder in folder.GetDirectories()) {
                             if (newFolder.Name.CompareTo("Redists") != 0) { //Do not search the redist folder
                                 foreach (var pkgFile in newFolder.GetFiles()) {
-                                    // Takes the last four characters of the name, so "a.MSI"
-                                    // matches; a file name shorter than four characters throws,
-                                    // which the catch below reports in a message box.
-                                    if (pkgFile.Name.Substring(pkgFile.Name.Length - 4, 4).ToLower() == ".msi") {
+                                    // Compares the end of the name, so "a.MSI" matches.
+                                    if (pkgFile.Name.ToLower().EndsWith(".msi")) {
                                         String upgradeCode = InstallPackages.MsiGetProperty(pkgFile.FullName, "UpgradeCode");
                                         foreach (InstallPackages package in appConfig.MELVENIXInstPkgs) {
                                             // An .msi whose UpgradeCode matches several configured
@@ -480,7 +478,7 @@ namespace WindowsForms_event {
             bool bLauchedFromMsiexec = false;
             bool bOnlyOne = false;
             using (System.Diagnostics.Process procParent = applicationConfigs.SafeNativeMethods.ParentProcessUtilities.GetParentProcess(pCurrent.Id)) {
-                if (procParent.ProcessName == "msiexec") {
+                if (procParent != null && procParent.ProcessName == "msiexec") {
                     bLauchedFromMsiexec = true;
                 }
             }
@@ -490,7 +488,7 @@ namespace WindowsForms_event {
                 System.Diagnostics.Process procParent = applicationConfigs.SafeNativeMethods.ParentProcessUtilities.GetParentProcess(pm.Id);
                 // Only msiexec processes whose parent is also msiexec are counted, so a lone
                 // top-level msiexec alone does not block the setup.
-                if (System.Diagnostics.Process.GetProcessById(procParent.Id).ProcessName == "msiexec") {
+                if (procParent != null && System.Diagnostics.Process.GetProcessById(procParent.Id).ProcessName == "msiexec") {
                     // A setup launched by msiexec sees its parent msiexec as one running instance;
                     // the first such match is allowed and any further one counts as another
                     // install running.
@@ -515,11 +513,14 @@ namespace WindowsForms_event {
             //----------------------
             string[] registryNodes = { @"SOFTWARE\Classes\Wow6432Node\CLSID\", @"SOFTWARE\Classes\CLSID\" };
             foreach (String registryNode in registryNodes) {
-                RegistryKey wow6432node = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode);
-                // The whole CLSID subtree under the current user is deleted so the machine-wide
-                // registration is used instead.
-                if (Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}") != null) {
-                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(registryNode + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
+                using (RegistryKey wow6432node = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode)) {
+                    // The whole CLSID subtree under the current user is deleted so the machine-wide
+                    // registration is used instead.
+                    RegistryKey wscriptKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
+                    if (wscriptKey != null) {
+                        wscriptKey.Close();
+                        Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(registryNode + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
+                    }
                 }
             }
             //----------------------

@@ -240,7 +240,15 @@ namespace WindowsForms_event
                         {
                             throw new Win32Exception(status);
                         }
-                        return Process.GetProcessById(pbi.InheritedFromUniqueProcessId.ToInt32());
+                        try
+                        {
+                            return Process.GetProcessById(pbi.InheritedFromUniqueProcessId.ToInt32());
+                        }
+                        catch (ArgumentException)
+                        {
+                            // The parent has exited.
+                            return null;
+                        }
                     }
                 }
             }
