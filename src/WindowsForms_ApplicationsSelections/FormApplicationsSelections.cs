@@ -166,13 +166,13 @@ namespace WindowsForms_ApplicationsSelections
             this.listBoxDescription.Size = new System.Drawing.Size(256, 186);
             this.listBoxDescription.TabIndex = 20;
             this.listBoxDescription.TabStop = false;
-            this.pictureBox2.Image = (System.Drawing.Image)WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
+            this.pictureBox2.Image = WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
             this.pictureBox2.Location = new System.Drawing.Point(23, 0);
             this.pictureBox2.Name = "pictureBox2";
             this.pictureBox2.Size = new System.Drawing.Size(517, 58);
             this.pictureBox2.TabIndex = 21;
             this.pictureBox2.TabStop = false;
-            this.pictureBox1.Image = (System.Drawing.Image)WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
+            this.pictureBox1.Image = WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
             this.pictureBox1.Location = new System.Drawing.Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new System.Drawing.Size(517, 58);

@@ -8,7 +8,7 @@ namespace WindowsForms_DestinationFolders
 {
     public class FormDestinationFolders : Form
     {
-        private IContainer components = (IContainer) null;
+        private IContainer components = null;
         private Button buttonBack;
         private Button buttonCancel;
         private Button buttonNext;
@@ -107,9 +107,9 @@ namespace WindowsForms_DestinationFolders
                 case 0:
                     return "path not used in any installed products";
                 case 1:
-                    return "path used in " + (object)NoOfProductUsingThisFolder + " installed product";
+                    return "path used in " + NoOfProductUsingThisFolder + " installed product";
                 default:
-                    return "path used in " + (object)NoOfProductUsingThisFolder + " installed products";
+                    return "path used in " + NoOfProductUsingThisFolder + " installed products";
             }
         }
 
@@ -236,7 +236,7 @@ namespace WindowsForms_DestinationFolders
             // pictureBox1
             //
             this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
-            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(518, 57);
@@ -332,22 +332,22 @@ namespace WindowsForms_DestinationFolders
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(510, 360);
-            this.Controls.Add((Control) this.label64bitsSelectedFolderStatus);
-            this.Controls.Add((Control) this.label32bitsSelectedFolderStatus);
-            this.Controls.Add((Control)this.destinationFolderPath64bits);
-            this.Controls.Add((Control)this.changeDestFolder64bit);
-            this.Controls.Add((Control)this.destinationFolderDescription64);
-            this.Controls.Add((Control)this.pictureBoxDestFolder64bits);
-            this.Controls.Add((Control)this.destinationFolderPath32bits);
-            this.Controls.Add((Control) this.changeDestFolder32bit);
-            this.Controls.Add((Control) this.destinationFolderDescription32);
-            this.Controls.Add((Control) this.pictureBox2);
-            this.Controls.Add((Control) this.dialogDescription);
-            this.Controls.Add((Control) this.dialogBoldDescription);
-            this.Controls.Add((Control) this.pictureBox1);
-            this.Controls.Add((Control) this.buttonBack);
-            this.Controls.Add((Control) this.buttonCancel);
-            this.Controls.Add((Control) this.buttonNext);
+            this.Controls.Add(this.label64bitsSelectedFolderStatus);
+            this.Controls.Add(this.label32bitsSelectedFolderStatus);
+            this.Controls.Add(this.destinationFolderPath64bits);
+            this.Controls.Add(this.changeDestFolder64bit);
+            this.Controls.Add(this.destinationFolderDescription64);
+            this.Controls.Add(this.pictureBoxDestFolder64bits);
+            this.Controls.Add(this.destinationFolderPath32bits);
+            this.Controls.Add(this.changeDestFolder32bit);
+            this.Controls.Add(this.destinationFolderDescription32);
+            this.Controls.Add(this.pictureBox2);
+            this.Controls.Add(this.dialogDescription);
+            this.Controls.Add(this.dialogBoldDescription);
+            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.buttonBack);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonNext);
             this.Icon = (Icon) resources.GetObject("$this.Icon");
             this.MaximumSize = new Size(526, 398);
             this.MinimumSize = new Size(526, 398);

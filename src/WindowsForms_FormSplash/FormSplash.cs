@@ -8,7 +8,7 @@ namespace WindowsForms_FormSplash
 {
     public class FormSplash : Form
     {
-        private IContainer components = (IContainer) null;
+        private IContainer components = null;
         private PictureBox pictureBox1;
         private Label dialogBoldDescription;
         private System.Windows.Forms.Timer timerSplash;
@@ -41,7 +41,7 @@ namespace WindowsForms_FormSplash
 
         private void InitializeComponent()
         {
-            this.components = (IContainer) new Container();
+            this.components = new Container();
             this.pictureBox1 = new PictureBox();
             this.dialogBoldDescription = new Label();
             this.timerSplash = new System.Windows.Forms.Timer(this.components);
@@ -62,7 +62,7 @@ namespace WindowsForms_FormSplash
             // pictureBox1
             //
             this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
-            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(518, 57);
@@ -80,8 +80,8 @@ namespace WindowsForms_FormSplash
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(510, 360);
-            this.Controls.Add((Control) this.dialogBoldDescription);
-            this.Controls.Add((Control) this.pictureBox1);
+            this.Controls.Add(this.dialogBoldDescription);
+            this.Controls.Add(this.pictureBox1);
             this.MaximumSize = new Size(526, 398);
             this.MinimumSize = new Size(526, 398);
             this.Name = "FormSplash";

@@ -8,7 +8,7 @@ namespace WindowsForms_FormWelcome
 {
     public class FormWelcome : Form
     {
-        private IContainer components = (IContainer) null;
+        private IContainer components = null;
         private Button buttonBack;
         private Button buttonCancel;
         private Button buttonNext;
@@ -113,7 +113,7 @@ namespace WindowsForms_FormWelcome
             // pictureBox1
             //
             this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
-            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(518, 57);
@@ -134,13 +134,13 @@ namespace WindowsForms_FormWelcome
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(510, 360);
-            this.Controls.Add((Control) this.welcomeText);
-            this.Controls.Add((Control) this.dialogDescription);
-            this.Controls.Add((Control) this.dialogBoldDescription);
-            this.Controls.Add((Control) this.pictureBox1);
-            this.Controls.Add((Control) this.buttonBack);
-            this.Controls.Add((Control) this.buttonCancel);
-            this.Controls.Add((Control) this.buttonNext);
+            this.Controls.Add(this.welcomeText);
+            this.Controls.Add(this.dialogDescription);
+            this.Controls.Add(this.dialogBoldDescription);
+            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.buttonBack);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonNext);
             this.MaximumSize = new Size(526, 398);
             this.MinimumSize = new Size(526, 398);
             this.Name = "FormWelcome";

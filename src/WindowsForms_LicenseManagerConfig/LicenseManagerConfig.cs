@@ -9,7 +9,7 @@ namespace WindowsForms_LicenseManagerConfig
 {
     public class LicenseManagerConfig : Form
     {
-        private IContainer components = (IContainer) null;
+        private IContainer components = null;
         private Button buttonBack;
         private Button buttonCancel;
         private Button buttonNext;
@@ -147,7 +147,7 @@ namespace WindowsForms_LicenseManagerConfig
             // pictureBox1
             //
             this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
-            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(518, 57);
@@ -213,18 +213,18 @@ namespace WindowsForms_LicenseManagerConfig
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(510, 360);
-            this.Controls.Add((Control) this.textBoxLicenseServers);
-            this.Controls.Add((Control) this.labelLicenseServers);
-            this.Controls.Add((Control) this.labelUpdateRequiredDNVSLicman);
-            this.Controls.Add((Control) this.labelUpdateRequired);
-            this.Controls.Add((Control) this.labelInstalledVersionMELVENIXSlLicman);
-            this.Controls.Add((Control) this.labelInstalledVersion);
-            this.Controls.Add((Control) this.dialogDescription);
-            this.Controls.Add((Control) this.dialogBoldDescription);
-            this.Controls.Add((Control) this.pictureBox1);
-            this.Controls.Add((Control) this.buttonBack);
-            this.Controls.Add((Control) this.buttonCancel);
-            this.Controls.Add((Control) this.buttonNext);
+            this.Controls.Add(this.textBoxLicenseServers);
+            this.Controls.Add(this.labelLicenseServers);
+            this.Controls.Add(this.labelUpdateRequiredDNVSLicman);
+            this.Controls.Add(this.labelUpdateRequired);
+            this.Controls.Add(this.labelInstalledVersionMELVENIXSlLicman);
+            this.Controls.Add(this.labelInstalledVersion);
+            this.Controls.Add(this.dialogDescription);
+            this.Controls.Add(this.dialogBoldDescription);
+            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.buttonBack);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonNext);
             this.MaximumSize = new Size(526, 398);
             this.MinimumSize = new Size(526, 398);
             this.Name = "LicenseManagerConfig";

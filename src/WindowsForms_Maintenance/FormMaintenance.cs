@@ -8,7 +8,7 @@ namespace WindowsForms_Maintenance
 {
     public class FormMaintenance : Form
     {
-        private IContainer components = (IContainer) null;
+        private IContainer components = null;
         private Button buttonBack;
         private Button buttonCancel;
         private Button buttonNext;
@@ -124,7 +124,7 @@ namespace WindowsForms_Maintenance
             // pictureBox1
             //
             this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
-            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(518, 57);
@@ -158,14 +158,14 @@ namespace WindowsForms_Maintenance
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(510, 360);
-            this.Controls.Add((Control) this.radioButtonUninstall);
-            this.Controls.Add((Control) this.radioButtonInstall);
-            this.Controls.Add((Control) this.dialogDescription);
-            this.Controls.Add((Control) this.dialogBoldDescription);
-            this.Controls.Add((Control) this.pictureBox1);
-            this.Controls.Add((Control) this.buttonBack);
-            this.Controls.Add((Control) this.buttonCancel);
-            this.Controls.Add((Control) this.buttonNext);
+            this.Controls.Add(this.radioButtonUninstall);
+            this.Controls.Add(this.radioButtonInstall);
+            this.Controls.Add(this.dialogDescription);
+            this.Controls.Add(this.dialogBoldDescription);
+            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.buttonBack);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonNext);
             this.MaximumSize = new Size(526, 398);
             this.MinimumSize = new Size(526, 398);
             this.Name = "FormMaintenance";

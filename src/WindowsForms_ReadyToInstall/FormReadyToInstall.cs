@@ -10,7 +10,7 @@ namespace WindowsForms_ReadyToInstall
 {
     internal class FormReadyToInstall : Form
     {
-        private IContainer components = (IContainer) null;
+        private IContainer components = null;
         private Button buttonBack;
         private Button buttonCancel;
         private Button buttonNext;
@@ -100,7 +100,7 @@ namespace WindowsForms_ReadyToInstall
                         using (Process process = Process.Start(command))
                         {
                             process.WaitForExit();
-                            this.listBoxResults.Items.Add(job.productNameInThisSetup + ": exit code " + (object) process.ExitCode);
+                            this.listBoxResults.Items.Add(job.productNameInThisSetup + ": exit code " + process.ExitCode);
                         }
                     }
                 }
@@ -197,7 +197,7 @@ namespace WindowsForms_ReadyToInstall
             // pictureBox1
             //
             this.pictureBox1.Image = global::WindowsForms_event.Properties.Resources.IsDialogBannerDNVS;
-            this.pictureBox1.InitialImage = (Image) null;
+            this.pictureBox1.InitialImage = null;
             this.pictureBox1.Location = new Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(518, 57);
@@ -246,16 +246,16 @@ namespace WindowsForms_ReadyToInstall
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(510, 360);
-            this.Controls.Add((Control) this.listBoxResults);
-            this.Controls.Add((Control) this.labelResults);
-            this.Controls.Add((Control) this.listBoxQueuedProducts);
-            this.Controls.Add((Control) this.labelQueuedProducts);
-            this.Controls.Add((Control) this.dialogDescription);
-            this.Controls.Add((Control) this.dialogBoldDescription);
-            this.Controls.Add((Control) this.pictureBox1);
-            this.Controls.Add((Control) this.buttonBack);
-            this.Controls.Add((Control) this.buttonCancel);
-            this.Controls.Add((Control) this.buttonNext);
+            this.Controls.Add(this.listBoxResults);
+            this.Controls.Add(this.labelResults);
+            this.Controls.Add(this.listBoxQueuedProducts);
+            this.Controls.Add(this.labelQueuedProducts);
+            this.Controls.Add(this.dialogDescription);
+            this.Controls.Add(this.dialogBoldDescription);
+            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.buttonBack);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonNext);
             this.MaximumSize = new Size(526, 398);
             this.MinimumSize = new Size(526, 398);
             this.Name = "FormReadyToInstall";
