@@ -46,7 +46,7 @@ namespace WindowsForms_ApplicationsSelections
         private void InitializeComponent()
         {
             this.components = new Container();
-            ComponentResourceManager componentResourceManager = new ComponentResourceManager(typeof(WindowsForms_ApplicationsSelections.FormApplicationsSelections));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(WindowsForms_ApplicationsSelections.FormApplicationsSelections));
             this.SelectProductDialogDescription = new Label();
             this.buttonBack = new Button();
             this.buttonCancel = new Button();
@@ -114,7 +114,7 @@ namespace WindowsForms_ApplicationsSelections
             this.treeViewProductList.AfterSelect += new TreeViewEventHandler(this.treeViewProductList_AfterSelect);
             this.treeViewProductList.NodeMouseClick += new TreeNodeMouseClickEventHandler(this.treeView_NodeMouseClick);
             this.treeViewProductList.Click += new EventHandler(this.treeViewProductList_Click);
-            this.imageList1.ImageStream = (System.Windows.Forms.ImageListStreamer)componentResourceManager.GetObject("imageList1.ImageStream");
+            this.imageList1.ImageStream = (System.Windows.Forms.ImageListStreamer)resources.GetObject("imageList1.ImageStream");
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "ucheck16x16.ico");
             this.imageList1.Images.SetKeyName(1, "check16x16.ico");
@@ -194,7 +194,7 @@ namespace WindowsForms_ApplicationsSelections
             base.Controls.Add(this.buttonCancel);
             base.Controls.Add(this.buttonNext);
             base.Controls.Add(this.pictureBox1);
-            base.Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
+            base.Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
             this.MaximumSize = new System.Drawing.Size(550, 1000);
             this.MinimumSize = new System.Drawing.Size(526, 398);
             base.Name = "FormApplicationsSelections";
@@ -247,11 +247,11 @@ namespace WindowsForms_ApplicationsSelections
             // has 2 installed versions and 1 new package, and B has 1 installed and 0 new. That
             // gives productsInstalled 3, productsAvailableOnThisMedia 1 and productNamesNoOf 2,
             // since productNamesNoOf counts products with at least one installed version.
-            foreach (WindowsForms_event.InstallPackages i in WindowsForms_event.Program.appConfig.MELVENIXInstPkgs)
+            foreach (WindowsForms_event.InstallPackages package in WindowsForms_event.Program.appConfig.MELVENIXInstPkgs)
             {
-                instStatusSummary.productsInstalled += i.installedPackages.Count;
-                instStatusSummary.productsAvailableOnThisMedia += i.instnewPackage.Count;
-                if (i.installedPackages.Count > 0)
+                instStatusSummary.productsInstalled += package.installedPackages.Count;
+                instStatusSummary.productsAvailableOnThisMedia += package.instnewPackage.Count;
+                if (package.installedPackages.Count > 0)
                 {
                     instStatusSummary.productNamesNoOf++;
                 }
@@ -296,10 +296,10 @@ namespace WindowsForms_ApplicationsSelections
 
         private void listBoxDescriptionAddText(string addThisText)
         {
-            List<string> list = this.WrapTextList(addThisText, 45);
-            foreach (string item in list)
+            List<string> lines = this.WrapTextList(addThisText, 45);
+            foreach (string line in lines)
             {
-                this.listBoxDescription.Items.Add(item);
+                this.listBoxDescription.Items.Add(line);
             }
         }
 
@@ -313,37 +313,35 @@ namespace WindowsForms_ApplicationsSelections
             {
                 return textToWrap;
             }
-            string[] array = textToWrap.Split(new char[]
+            string[] words = textToWrap.Split(new char[]
             {
                 ' '
             });
-            StringBuilder stringBuilder = new StringBuilder("");
-            StringBuilder stringBuilder2 = new StringBuilder("");
-            string[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            StringBuilder wrappedText = new StringBuilder("");
+            StringBuilder line = new StringBuilder("");
+            foreach (string word in words)
             {
-                string value = array2[i];
-                if (stringBuilder2.Length == 0 || stringBuilder2.Length + value.Length + 1 > maxChars)
+                if (line.Length == 0 || line.Length + word.Length + 1 > maxChars)
                 {
-                    if (stringBuilder.Length > 0)
+                    if (wrappedText.Length > 0)
                     {
-                        stringBuilder.Append(separator);
+                        wrappedText.Append(separator);
                     }
-                    stringBuilder.Append(stringBuilder2);
-                    stringBuilder2 = new StringBuilder(value);
+                    wrappedText.Append(line);
+                    line = new StringBuilder(word);
                 }
                 else
                 {
-                    stringBuilder2.Append(" ");
-                    stringBuilder2.Append(value);
+                    line.Append(" ");
+                    line.Append(word);
                 }
             }
-            if (stringBuilder.Length > 0)
+            if (wrappedText.Length > 0)
             {
-                stringBuilder.Append(separator);
+                wrappedText.Append(separator);
             }
-            stringBuilder.Append(stringBuilder2);
-            return stringBuilder.ToString();
+            wrappedText.Append(line);
+            return wrappedText.ToString();
         }
 
         /// <summary>
@@ -353,44 +351,42 @@ namespace WindowsForms_ApplicationsSelections
         /// </summary>
         private List<string> WrapTextList(string textToWrap, int maxChars)
         {
-            List<string> list = new List<string>();
+            List<string> lines = new List<string>();
             if (textToWrap.Length < maxChars)
             {
-                list.Add(textToWrap);
-                return list;
+                lines.Add(textToWrap);
+                return lines;
             }
-            string[] array = textToWrap.Split(new char[]
+            string[] words = textToWrap.Split(new char[]
             {
                 ' '
             });
-            StringBuilder stringBuilder = new StringBuilder("");
-            string[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            StringBuilder line = new StringBuilder("");
+            foreach (string word in words)
             {
-                string value = array2[i];
                 // Adding a word costs its length plus one space. Example with maxChars 45: a
                 // 40-character line plus a 5-character word gives 46, which is more than 45, so
                 // the word starts a new line. A 39-character line would take it, reaching exactly
                 // 45.
-                if (stringBuilder.Length == 0 || stringBuilder.Length + value.Length + 1 > maxChars)
+                if (line.Length == 0 || line.Length + word.Length + 1 > maxChars)
                 {
-                    if (stringBuilder.Length > 0)
+                    if (line.Length > 0)
                     {
-                        list.Add(stringBuilder.ToString());
+                        lines.Add(line.ToString());
                     }
-                    stringBuilder = new StringBuilder(value);
+                    line = new StringBuilder(word);
                 }
                 else
                 {
-                    stringBuilder.Append(" ");
-                    stringBuilder.Append(value);
+                    line.Append(" ");
+                    line.Append(word);
                 }
             }
-            if (stringBuilder.Length > 0)
+            if (line.Length > 0)
             {
-                list.Add(stringBuilder.ToString());
+                lines.Add(line.ToString());
             }
-            return list;
+            return lines;
         }
 
         private string WrapText(string textToWrap, int maxChars)
@@ -447,8 +443,8 @@ namespace WindowsForms_ApplicationsSelections
         /// </summary>
         private void updateIconOnThisTreeNode(TreeNode updateIconOnThisNode, bool bChangeStateOnNode, bool bSetNewStateOnSubNodes)
         {
-            nodePropProductGroup nodePropProductGroup = this.listNodePropProductGroup.Find((nodePropProductGroup o) => o.productGroupName == updateIconOnThisNode.Text);
-            if (nodePropProductGroup == null)
+            nodePropProductGroup productGroup = this.listNodePropProductGroup.Find((nodePropProductGroup o) => o.productGroupName == updateIconOnThisNode.Text);
+            if (productGroup == null)
             {
                 WindowsForms_event.InstallPackages installPackages = WindowsForms_event.Program.appConfig.MELVENIXInstPkgs.Find((WindowsForms_event.InstallPackages o) => o.productName == updateIconOnThisNode.Text);
                 if (bChangeStateOnNode && installPackages != null)
@@ -465,21 +461,21 @@ namespace WindowsForms_ApplicationsSelections
             {
                 if (bChangeStateOnNode)
                 {
-                    nodePropProductGroup._checked = !nodePropProductGroup._checked;
+                    productGroup._checked = !productGroup._checked;
                 }
                 // These start at the values for "no children seen". A group with no product
                 // children ends up all-installed and all-selected, with nothing disabled and
                 // nothing changeable.
-                nodePropProductGroup.bAllProductsInstalledOrSelected = true;
-                nodePropProductGroup.bAnyProductsDisabled = false;
-                nodePropProductGroup.bAnyProductsInstalledOrSelected = false;
-                nodePropProductGroup.bAnyProductsMinorUpgrades = false;
-                nodePropProductGroup.bAllProductsInstalled = true;
-                nodePropProductGroup.bEnableToChangeStateForAnyProduct = false;
+                productGroup.bAllProductsInstalledOrSelected = true;
+                productGroup.bAnyProductsDisabled = false;
+                productGroup.bAnyProductsInstalledOrSelected = false;
+                productGroup.bAnyProductsMinorUpgrades = false;
+                productGroup.bAllProductsInstalled = true;
+                productGroup.bEnableToChangeStateForAnyProduct = false;
                 foreach (TreeNode treeNode in updateIconOnThisNode.Nodes)
                 {
-                    WindowsForms_event.InstallPackages installPackages2 = WindowsForms_event.Program.appConfig.MELVENIXInstPkgs.Find((WindowsForms_event.InstallPackages o) => o.productName == treeNode.Text);
-                    if (installPackages2 == null)
+                    WindowsForms_event.InstallPackages childPackages = WindowsForms_event.Program.appConfig.MELVENIXInstPkgs.Find((WindowsForms_event.InstallPackages o) => o.productName == treeNode.Text);
+                    if (childPackages == null)
                     {
                         // A child that is not a product is handled as a nested group and is always
                         // toggled, passing down whether its own children get the new state.
@@ -489,43 +485,43 @@ namespace WindowsForms_ApplicationsSelections
                     {
                         if (bSetNewStateOnSubNodes)
                         {
-                            installPackages2.nodeProp.setNewState(nodePropProductGroup._checked, true);
+                            childPackages.nodeProp.setNewState(productGroup._checked, true);
                         }
-                        this.updateCheckstateOnThisProductNodes(treeNode.Text, (int)installPackages2.nodeProp.getIconIndex());
-                        if (installPackages2.nodeProp.disabled)
+                        this.updateCheckstateOnThisProductNodes(treeNode.Text, (int)childPackages.nodeProp.getIconIndex());
+                        if (childPackages.nodeProp.disabled)
                         {
-                            nodePropProductGroup.bAnyProductsDisabled = true;
+                            productGroup.bAnyProductsDisabled = true;
                         }
-                        if (installPackages2.nodeProp.productMinorUpgrade)
+                        if (childPackages.nodeProp.productMinorUpgrade)
                         {
-                            nodePropProductGroup.bAnyProductsMinorUpgrades = true;
+                            productGroup.bAnyProductsMinorUpgrades = true;
                         }
-                        if (installPackages2.nodeProp._checked || installPackages2.nodeProp.installed)
+                        if (childPackages.nodeProp._checked || childPackages.nodeProp.installed)
                         {
-                            nodePropProductGroup.bAnyProductsInstalledOrSelected = true;
+                            productGroup.bAnyProductsInstalledOrSelected = true;
                         }
                         // Only children with defaultInheritCheck can stop the group counting as
                         // fully installed or selected. A disabled child always stops it.
-                        if (!installPackages2.nodeProp.installed && !installPackages2.nodeProp._checked && installPackages2.nodeProp.defaultInheritCheck)
+                        if (!childPackages.nodeProp.installed && !childPackages.nodeProp._checked && childPackages.nodeProp.defaultInheritCheck)
                         {
-                            nodePropProductGroup.bAllProductsInstalledOrSelected = false;
+                            productGroup.bAllProductsInstalledOrSelected = false;
                         }
-                        if (!installPackages2.nodeProp.installed && installPackages2.nodeProp.defaultInheritCheck)
+                        if (!childPackages.nodeProp.installed && childPackages.nodeProp.defaultInheritCheck)
                         {
-                            nodePropProductGroup.bAllProductsInstalled = false;
+                            productGroup.bAllProductsInstalled = false;
                         }
-                        if (installPackages2.nodeProp.disabled)
+                        if (childPackages.nodeProp.disabled)
                         {
-                            nodePropProductGroup.bAllProductsInstalledOrSelected = false;
+                            productGroup.bAllProductsInstalledOrSelected = false;
                         }
-                        if (installPackages2.nodeProp.productCanBeInstalled())
+                        if (childPackages.nodeProp.productCanBeInstalled())
                         {
-                            nodePropProductGroup.bEnableToChangeStateForAnyProduct = true;
+                            productGroup.bEnableToChangeStateForAnyProduct = true;
                         }
-                        treeNode.StateImageIndex = (int)installPackages2.nodeProp.getIconIndex();
+                        treeNode.StateImageIndex = (int)childPackages.nodeProp.getIconIndex();
                     }
                 }
-                updateIconOnThisNode.StateImageIndex = (int)nodePropProductGroup.getIconIndex();
+                updateIconOnThisNode.StateImageIndex = (int)productGroup.getIconIndex();
             }
             FormApplicationsSelections.SetTooltipText(updateIconOnThisNode);
         }
@@ -539,13 +535,13 @@ namespace WindowsForms_ApplicationsSelections
         {
             foreach (TreeNode treeNode in this.treeViewProductList.Nodes)
             {
-                foreach (TreeNode treeNode2 in treeNode.Nodes)
+                foreach (TreeNode subNode in treeNode.Nodes)
                 {
-                    if (treeNode2.Text == productNodeName)
+                    if (subNode.Text == productNodeName)
                     {
-                        treeNode2.StateImageIndex = newStateImageIndex;
+                        subNode.StateImageIndex = newStateImageIndex;
                     }
-                    FormApplicationsSelections.SetTooltipText(treeNode2);
+                    FormApplicationsSelections.SetTooltipText(subNode);
                 }
             }
         }
@@ -558,9 +554,8 @@ namespace WindowsForms_ApplicationsSelections
         private void updateProductDescriptionList(TreeNode eTreeNode)
         {
             this.listBoxDescription.Items.Clear();
-            nodePropProductGroup nodePropProductGroup = this.listNodePropProductGroup.Find((nodePropProductGroup o) => o.productGroupName == eTreeNode.Text);
-            string text = eTreeNode.Text;
-            switch (text)
+            nodePropProductGroup productGroup = this.listNodePropProductGroup.Find((nodePropProductGroup o) => o.productGroupName == eTreeNode.Text);
+            switch (eTreeNode.Text)
             {
                 case "All Sesam Applications":
                 case "Nauticus Hull package":
@@ -569,12 +564,12 @@ namespace WindowsForms_ApplicationsSelections
                 case "Structural Analysis - GeniE package":
                 case "Pipeline Tools":
 
-                    this.listBoxDescriptionAddText(nodePropProductGroup.productGroupDescription);
+                    this.listBoxDescriptionAddText(productGroup.productGroupDescription);
                     this.listBoxDescription.Items.Add(" ");
                     this.listBoxDescription.Items.Add("Product group contains:");
-                    foreach (TreeNode eTreeNode2 in eTreeNode.Nodes)
+                    foreach (TreeNode subNode in eTreeNode.Nodes)
                     {
-                        this.DisplayProductDescription(eTreeNode2, false);
+                        this.DisplayProductDescription(subNode, false);
                     }
                     break;
 
@@ -616,7 +611,7 @@ namespace WindowsForms_ApplicationsSelections
                     this.DisplayProductDescription(eTreeNode, true);
                     return;
             }
-            this.listBoxDescription.Enabled = nodePropProductGroup.bAllProductsInstalledOrSelected;
+            this.listBoxDescription.Enabled = productGroup.bAllProductsInstalledOrSelected;
         }
 
         private string SesamExplorerDescription(string ProductName)
@@ -645,15 +640,15 @@ namespace WindowsForms_ApplicationsSelections
             {
                 return;
             }
-            string text = "";
+            string prefix = "";
             if (!bDisableDescriptionWhenNotSelected)
             {
-                text = " => ";
+                prefix = " => ";
             }
-            WindowsForms_event.InstallPackages installPackages2 = WindowsForms_event.Program.appConfig.MELVENIXInstPkgs.Find((WindowsForms_event.InstallPackages minT) => minT.instnewPackage != null && minT.productName == eTreeNode.Text && minT.instnewPackage.Count > 0);
-            if (installPackages2 == null)
+            WindowsForms_event.InstallPackages packagesOnMedia = WindowsForms_event.Program.appConfig.MELVENIXInstPkgs.Find((WindowsForms_event.InstallPackages minT) => minT.instnewPackage != null && minT.productName == eTreeNode.Text && minT.instnewPackage.Count > 0);
+            if (packagesOnMedia == null)
             {
-                this.listBoxDescription.Items.Add(text + eTreeNode.Text);
+                this.listBoxDescription.Items.Add(prefix + eTreeNode.Text);
                 this.listBoxDescription.Items.Add(" <setup files not included> ");
             }
             else
@@ -661,14 +656,13 @@ namespace WindowsForms_ApplicationsSelections
                 // In the full view the new packages are always listed. In the group view they are
                 // listed only on a 32-bit OS, or when the product is not the _32bitsExistIn64bits
                 // kind.
-                if ((installPackages2.product64bitsProp != WindowsForms_event.InstallPackages.prod64bitsProp._32bitsExistIn64bits && !bDisableDescriptionWhenNotSelected) || (!Environment.Is64BitOperatingSystem || bDisableDescriptionWhenNotSelected))
+                if ((packagesOnMedia.product64bitsProp != WindowsForms_event.InstallPackages.prod64bitsProp._32bitsExistIn64bits && !bDisableDescriptionWhenNotSelected) || (!Environment.Is64BitOperatingSystem || bDisableDescriptionWhenNotSelected))
                 {
-                    List<WindowsForms_event.InstallPackage> newPackages = installPackages2.instnewPackage;
-                    foreach (WindowsForms_event.InstallPackage current in newPackages)
+                    foreach (WindowsForms_event.InstallPackage packageNew in packagesOnMedia.instnewPackage)
                     {
-                        this.listBoxDescription.Items.Add(text + current.ProductNameInThisSetupIncludingVersion(installPackages2));
+                        this.listBoxDescription.Items.Add(prefix + packageNew.ProductNameInThisSetupIncludingVersion(packagesOnMedia));
                     }
-                    this.listBoxDescription.Items.Add("   " + installPackages2.upgradeStatusValueString());
+                    this.listBoxDescription.Items.Add("   " + packagesOnMedia.upgradeStatusValueString());
                 }
             }
             if (installPackages != null)
@@ -686,23 +680,22 @@ namespace WindowsForms_ApplicationsSelections
                     {
                         this.listBoxDescription.Items.Add("Installed versions:");
                     }
-                    foreach (WindowsForms_event.InstallPackage current2 in installPackages.installedPackages)
+                    foreach (WindowsForms_event.InstallPackage packageInstalled in installPackages.installedPackages)
                     {
-                        this.listBoxDescription.Items.Add(" " + current2.ProductNameInThisSetupIncludingVersion(installPackages));
+                        this.listBoxDescription.Items.Add(" " + packageInstalled.ProductNameInThisSetupIncludingVersion(installPackages));
                         // Flags installed versions whose Windows Installer state is neither local
                         // nor default.
-                        if (current2.MsiInstallState != MsiInstallState.msiInstallStateLocal && current2.MsiInstallState != MsiInstallState.msiInstallStateDefault)
+                        if (packageInstalled.MsiInstallState != MsiInstallState.msiInstallStateLocal && packageInstalled.MsiInstallState != MsiInstallState.msiInstallStateDefault)
                         {
-                            this.listBoxDescription.Items.Add("  Not valid product state: " + current2.MsiInstallState + " please check");
+                            this.listBoxDescription.Items.Add("  Not valid product state: " + packageInstalled.MsiInstallState + " please check");
                         }
                     }
                 }
             }
-            WindowsForms_event.InstallPackages installPackages3 = WindowsForms_event.Program.appConfig.MELVENIXInstPkgs.Find((WindowsForms_event.InstallPackages o) => o.productName == eTreeNode.Text);
             // The description stays enabled for products that are selected, installed, or
             // superseded by a newer installed version. Otherwise it is disabled only in the full
             // view, so group listings do not grey out the list.
-            if (installPackages3.nodeProp._checked || installPackages3.nodeProp.installed || installPackages3.nodeProp.aNewerVersionIsInstalled)
+            if (installPackages.nodeProp._checked || installPackages.nodeProp.installed || installPackages.nodeProp.aNewerVersionIsInstalled)
             {
                 this.listBoxDescription.Enabled = true;
                 return;
@@ -801,27 +794,27 @@ namespace WindowsForms_ApplicationsSelections
                     this.AddProductInJobList(addThisNodeInJobList);
                 }
             }
-            int num = 0;
+            int noOfCheckedProducts = 0;
             foreach (WindowsForms_event.InstallPackages installPackages in WindowsForms_event.Program.appConfig.MELVENIXInstPkgs)
             {
                 if (installPackages.nodeProp._checked)
                 {
-                    num++;
+                    noOfCheckedProducts++;
                 }
             }
-            switch (num)
+            switch (noOfCheckedProducts)
             {
                 // Zero still uses the singular wording; only counts of 2 or more get the plural.
                 case 0:
-                    this.StatusLabel.Text = "Status: " + num + " application is selected for install/upgrade";
+                    this.StatusLabel.Text = "Status: " + noOfCheckedProducts + " application is selected for install/upgrade";
                     this.buttonNext.Enabled = false;
                     return;
                 case 1:
-                    this.StatusLabel.Text = "Status: " + num + " application is selected for install/upgrade";
+                    this.StatusLabel.Text = "Status: " + noOfCheckedProducts + " application is selected for install/upgrade";
                     this.buttonNext.Enabled = true;
                     return;
                 default:
-                    this.StatusLabel.Text = "Status: " + num + " applications is selected for install/upgrade";
+                    this.StatusLabel.Text = "Status: " + noOfCheckedProducts + " applications is selected for install/upgrade";
                     this.buttonNext.Enabled = true;
                     return;
             }
@@ -856,7 +849,7 @@ namespace WindowsForms_ApplicationsSelections
                     {
                         WindowsForms_event.Program.jobInQueue newJobToQue = new WindowsForms_event.Program.jobInQueue();
                         newJobToQue.productName = installPackages.productName;
-                        newJobToQue.productNameInThisSetup = installPackages.instnewPackage.FirstOrDefault<WindowsForms_event.InstallPackage>().ProductNameInThisSetup;
+                        newJobToQue.productNameInThisSetup = installPackages.instnewPackage.FirstOrDefault().ProductNameInThisSetup;
                         if (WindowsForms_event.Program.JobsInQueueQ._jobInQueue.Find((WindowsForms_event.Program.jobInQueue o) => o.productName == newJobToQue.productName) == null)
                         {
                             WindowsForms_event.Program.JobsInQueueQ.Add(newJobToQue);
@@ -905,9 +898,9 @@ namespace WindowsForms_ApplicationsSelections
             foreach (TreeNode treeNode in this.treeViewProductList.Nodes)
             {
                 FormApplicationsSelections.setCheckStateForThisProductNodes(treeNode, true);
-                foreach (TreeNode rootNode in treeNode.Nodes)
+                foreach (TreeNode subNode in treeNode.Nodes)
                 {
-                    FormApplicationsSelections.setCheckStateForThisProductNodes(rootNode, true);
+                    FormApplicationsSelections.setCheckStateForThisProductNodes(subNode, true);
                 }
             }
             this.SaveAllSelectedApplicationsInJobsInQueue();
@@ -917,14 +910,14 @@ namespace WindowsForms_ApplicationsSelections
         /// Every package whose name matches the node is updated, so a duplicated product name
         /// changes all of them.
         /// </summary>
-        private static void setCheckStateForThisProductNodes(TreeNode rootNode, bool bNewState)
+        private static void setCheckStateForThisProductNodes(TreeNode productNode, bool bNewState)
         {
-            foreach (WindowsForms_event.InstallPackages current in WindowsForms_event.Program.appConfig.MELVENIXInstPkgs)
+            foreach (WindowsForms_event.InstallPackages package in WindowsForms_event.Program.appConfig.MELVENIXInstPkgs)
             {
-                if (current.productName == rootNode.Text)
+                if (package.productName == productNode.Text)
                 {
-                    current.nodeProp.setNewState(bNewState, true);
-                    rootNode.StateImageIndex = (int)current.nodeProp.getIconIndex();
+                    package.nodeProp.setNewState(bNewState, true);
+                    productNode.StateImageIndex = (int)package.nodeProp.getIconIndex();
                 }
             }
         }
@@ -935,9 +928,9 @@ namespace WindowsForms_ApplicationsSelections
             foreach (TreeNode treeNode in this.treeViewProductList.Nodes)
             {
                 FormApplicationsSelections.setCheckStateForThisProductNodes(treeNode, false);
-                foreach (TreeNode rootNode in treeNode.Nodes)
+                foreach (TreeNode subNode in treeNode.Nodes)
                 {
-                    FormApplicationsSelections.setCheckStateForThisProductNodes(rootNode, false);
+                    FormApplicationsSelections.setCheckStateForThisProductNodes(subNode, false);
                 }
             }
             this.SaveAllSelectedApplicationsInJobsInQueue();
