@@ -117,9 +117,9 @@ namespace WindowsForms_event
                             if (packageInstalled.PackageCodeInThisSetup != packageNew.PackageCodeInThisSetup && 
                                 packageInstalled.ProductCodeInThisSetup == packageNew.ProductCodeInThisSetup)
                             {
-                                ProcessStartInfo info4 = GetMsiCommandObj(packageNew);
-                                info4.Arguments = "/x \"" + packageInstalled.ProductCodeInThisSetup + "\" " + Program.appConfig.msi_uninstall_displayOption;
-                                setupCommands.Add(info4);
+                                ProcessStartInfo uninstallInfo = GetMsiCommandObj(packageNew);
+                                uninstallInfo.Arguments = "/x \"" + packageInstalled.ProductCodeInThisSetup + "\" " + Program.appConfig.msi_uninstall_displayOption;
+                                setupCommands.Add(uninstallInfo);
                             }
                         }
                     }
@@ -137,13 +137,13 @@ namespace WindowsForms_event
                     // added for it.
                     if (productName == "Sesam Explorer")
                     {
-                        ProcessStartInfo info3 = new ProcessStartInfo();
-                        info3.FileName = System.IO.Path.GetDirectoryName(packageNew.MsiSetupFilePath) + "\\setup.exe";
-                        info3.WorkingDirectory = packageNew.SetupFolderName;
-                        info3.Verb = productName;
-                        info3.UseShellExecute = false;
-                        info3.Arguments = "/v/qb";
-                        setupCommands.Add(info3);
+                        ProcessStartInfo info = new ProcessStartInfo();
+                        info.FileName = System.IO.Path.GetDirectoryName(packageNew.MsiSetupFilePath) + "\\setup.exe";
+                        info.WorkingDirectory = packageNew.SetupFolderName;
+                        info.Verb = productName;
+                        info.UseShellExecute = false;
+                        info.Arguments = "/v/qb";
+                        setupCommands.Add(info);
                     }
                     else
                     {
@@ -155,15 +155,15 @@ namespace WindowsForms_event
                         {
                             if (packageInstalled.PackageCodeInThisSetup != packageNew.PackageCodeInThisSetup)
                             {
-                                ProcessStartInfo info4 = GetMsiCommandObj(packageNew);
-                                info4.Arguments = "/x \"" + packageInstalled.ProductCodeInThisSetup + "\" " + Program.appConfig.msi_uninstall_displayOption;
-                                setupCommands.Add(info4);
+                                ProcessStartInfo uninstallInfo = GetMsiCommandObj(packageNew);
+                                uninstallInfo.Arguments = "/x \"" + packageInstalled.ProductCodeInThisSetup + "\" " + Program.appConfig.msi_uninstall_displayOption;
+                                setupCommands.Add(uninstallInfo);
                             }
                         }
 
-                        ProcessStartInfo info2 = GetMsiCommandObj(packageNew);
-                        info2.Arguments = "/i \"" + packageNew.MsiSetupFilePath + "\" " + getInstalldir() + getmsiInstallCommandArgs();
-                        setupCommands.Add(info2);
+                        ProcessStartInfo info = GetMsiCommandObj(packageNew);
+                        info.Arguments = "/i \"" + packageNew.MsiSetupFilePath + "\" " + getInstalldir() + getmsiInstallCommandArgs();
+                        setupCommands.Add(info);
                     }
                 }
                 // Returns inside the loop, so only the single validated media package is ever
@@ -189,17 +189,17 @@ namespace WindowsForms_event
                     packages.nodeProp.setNewState(true, false);
                     if (packages.nodeProp.productCanBeInstalled() && packages.nodeProp._checked)
                     {
-                        Program.jobInQueue _jobInQueue = new Program.jobInQueue();
-                        _jobInQueue.productName = packages.productName;
+                        Program.jobInQueue newJobInQueue = new Program.jobInQueue();
+                        newJobInQueue.productName = packages.productName;
                         // A checked, installable product is assumed to have a media package.
                         // FirstOrDefault would give null here if the list were empty.
-                        _jobInQueue.productNameInThisSetup = packages.instnewPackage.FirstOrDefault().ProductNameInThisSetup;
+                        newJobInQueue.productNameInThisSetup = packages.instnewPackage.FirstOrDefault().ProductNameInThisSetup;
 
                         // Prevent multiple instances of the same product to be added
                         if (Program.JobsInQueueQ._jobInQueue
-                            .Find(o => o.productName == _jobInQueue.productName) == null)
+                            .Find(o => o.productName == newJobInQueue.productName) == null)
                         {
-                            Program.JobsInQueueQ.Add(_jobInQueue);
+                            Program.JobsInQueueQ.Add(newJobInQueue);
                         }
                     }
                 }
@@ -255,14 +255,14 @@ namespace WindowsForms_event
         {
             // UseShellExecute is false, so Verb has no effect on launching. It carries the product
             // name with the command.
-            ProcessStartInfo info2 = new ProcessStartInfo
+            ProcessStartInfo info = new ProcessStartInfo
             {
                 FileName = "msiexec.exe",
                 WorkingDirectory = installPkgCurrent.SetupFolderName,
                 Verb = productName,
                 UseShellExecute = false
             };
-            return info2;
+            return info;
         }
 
         /// <summary>
@@ -442,10 +442,10 @@ namespace WindowsForms_event
             {
                 foreach (InstallPackage packageNew in instnewPackage)
                 {
-                    foreach (InstallPackage packageIN in installedPackages)
+                    foreach (InstallPackage packageInstalled in installedPackages)
                     {
                         // An identical package code means this exact package is already installed.
-                        if (packageNew.PackageCodeInThisSetup == packageIN.PackageCodeInThisSetup)
+                        if (packageNew.PackageCodeInThisSetup == packageInstalled.PackageCodeInThisSetup)
                         {
                             this.nodeProp.installed = true;
                         }
@@ -456,21 +456,21 @@ namespace WindowsForms_event
                     bool oldVersionExists = false;
                     bool thisIsANewerVersion = false;
                     Version versionInThisSetup = this.get_productVersionInThisSetup();
-                    foreach (InstallPackage packageIN in installedPackages)
+                    foreach (InstallPackage packageInstalled in installedPackages)
                     {
                         // Same version with a different package code marks a minor upgrade, which
                         // is preselected.
-                        if (packageNew.ProductVersion == packageIN.ProductVersion &&
-                              packageNew.PackageCodeInThisSetup != packageIN.PackageCodeInThisSetup)
+                        if (packageNew.ProductVersion == packageInstalled.ProductVersion &&
+                              packageNew.PackageCodeInThisSetup != packageInstalled.PackageCodeInThisSetup)
                         {
                             this.nodeProp.productMinorUpgrade = true;
                             this.nodeProp._checked = true;
                         }
-                        if (packageIN.ProductVersion.CompareTo(versionInThisSetup) > 0)
+                        if (packageInstalled.ProductVersion.CompareTo(versionInThisSetup) > 0)
                         {
                             thisIsANewerVersion = true;
                         }
-                        if (packageIN.ProductVersion.CompareTo(versionInThisSetup) < 0)
+                        if (packageInstalled.ProductVersion.CompareTo(versionInThisSetup) < 0)
                         {
                             oldVersionExists = true;
                         }
@@ -593,9 +593,9 @@ namespace WindowsForms_event
 
             // Product names and upgrade codes must be unique across the registered products, and a
             // duplicate throws. Entries with a null media list are ignored in these checks.
-            InstallPackages InstPkg = Program.appConfig.MELVENIXInstPkgs.
+            InstallPackages installPkgOnSameName = Program.appConfig.MELVENIXInstPkgs.
                 Find(minT => minT.instnewPackage != null && minT.productName == ProductName);
-            if (InstPkg != null)
+            if (installPkgOnSameName != null)
             {
                 throw new Exception("ProductName " + productName + " already exists");
             }
@@ -639,10 +639,10 @@ namespace WindowsForms_event
         /// Reads one MSI read-only and adds it as a media package. A package with an empty
         /// ProductCode is silently skipped.
         /// </summary>
-        public void AddNewInstallPackage(FileInfo prereqFile)
+        public void AddNewInstallPackage(FileInfo msiFile)
         {
             InstallPackage packageNew = new InstallPackage();
-            WindowsInstaller.Database msiDB = Program.msinstaller.OpenDatabase(prereqFile.FullName, MsiOpenDatabaseMode.msiOpenDatabaseModeReadOnly);
+            WindowsInstaller.Database msiDB = Program.msinstaller.OpenDatabase(msiFile.FullName, MsiOpenDatabaseMode.msiOpenDatabaseModeReadOnly);
             string productCode = MsiGetProperty(msiDB, "ProductCode");
 
             if (productCode != "")
@@ -662,8 +662,8 @@ namespace WindowsForms_event
                 {
                     throw new Exception("Product " + packageNew.ProductNameInThisSetup + " has incorrect template: "+ packageNew.Template);
                 }
-                packageNew.MsiSetupFilePath = prereqFile.FullName;
-                packageNew.SetupFolderName = prereqFile.Directory.FullName;
+                packageNew.MsiSetupFilePath = msiFile.FullName;
+                packageNew.SetupFolderName = msiFile.Directory.FullName;
 
                 instnewPackage.Add(packageNew);
             }

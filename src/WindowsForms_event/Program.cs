@@ -309,32 +309,32 @@ namespace WindowsForms_event {
                                     nextDialog = Program.NextDialog.Welcome;
                                 }
                                 myDialog.StartPosition = FormStartPosition.CenterScreen;
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                             };
                             break;
                         case Program.NextDialog.Welcome:
                             nextDialog = Program.NextDialog.Finished;
                             using (WindowsForms_FormWelcome.FormWelcome myDialog = new WindowsForms_FormWelcome.FormWelcome()) {
                                 GetLastDialogPosition(myDialog);
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                             }
                             break;
                         case Program.NextDialog.LicenseAgreement:
                             nextDialog = Program.NextDialog.Finished;
                             using (WindowsForms_LicenseAgreement.FormLicenseAgreement myDialog = new WindowsForms_LicenseAgreement.FormLicenseAgreement()) {
                                 GetLastDialogPosition(myDialog);
-                                System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "\\MELVENIX Software - LicenseAgreementText.rtf");
-                                if (!System.IO.File.Exists(folder.FullName)) {
+                                System.IO.DirectoryInfo licenseAgreementFile = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "\\MELVENIX Software - LicenseAgreementText.rtf");
+                                if (!System.IO.File.Exists(licenseAgreementFile.FullName)) {
                                     MessageBox.Show("Unable to find license agreement!");
                                     // This break only leaves the using block's case, so nextDialog
                                     // stays Finished and the wizard ends when the licence text is
                                     // missing.
                                     break;
                                 }
-                                myDialog.licenseAgreementText.LoadFile(folder.FullName);
+                                myDialog.licenseAgreementText.LoadFile(licenseAgreementFile.FullName);
                                 myDialog.licenseAgreementText.ZoomFactor = 0.8F;
                                 myDialog.checkBoxAgreeToLicense.Checked = LicenseAgreementCheckstate;
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                                 LicenseAgreementCheckstate = myDialog.checkBoxAgreeToLicense.Checked;
                             }
                             break;
@@ -383,7 +383,7 @@ namespace WindowsForms_event {
                             using (WindowsForms_LicenseManagerConfig.LicenseManagerConfig myDialog = new WindowsForms_LicenseManagerConfig.LicenseManagerConfig()) {
                                 SetDNVSLicenseManagerUpgradeStatusInLicenseDialog(myDialog);
                                 GetLastDialogPosition(myDialog);
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                             }
                             break;
 
@@ -391,7 +391,7 @@ namespace WindowsForms_event {
                             nextDialog = Program.NextDialog.Finished;
                             using (WindowsForms_Maintenance.FormMaintenance myDialog = new WindowsForms_Maintenance.FormMaintenance()) {
                                 GetLastDialogPosition(myDialog);
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                             }
                             break;
 
@@ -399,7 +399,7 @@ namespace WindowsForms_event {
                             nextDialog = Program.NextDialog.Finished;
                             using (WindowsForms_Uninstall.FormUninstall myDialog = new WindowsForms_Uninstall.FormUninstall()) {
                                 GetLastDialogPosition(myDialog);
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                             }
                             break;
 
@@ -407,7 +407,7 @@ namespace WindowsForms_event {
                             nextDialog = Program.NextDialog.Finished;
                             using (WindowsForms_ApplicationsSelections.FormApplicationsSelections myDialog = new WindowsForms_ApplicationsSelections.FormApplicationsSelections()) {
                                 GetLastDialogPosition(myDialog);
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                             }
                             break;
 
@@ -415,7 +415,7 @@ namespace WindowsForms_event {
                             nextDialog = Program.NextDialog.Finished;
                             using (WindowsForms_ReadyToInstall.FormReadyToInstall myDialog = new WindowsForms_ReadyToInstall.FormReadyToInstall()) {
                                 GetLastDialogPosition(myDialog);
-                                var dr = myDialog.ShowDialog();
+                                myDialog.ShowDialog();
                                 myDialog.Select();
                             }
                             break;
@@ -513,7 +513,7 @@ namespace WindowsForms_event {
             //----------------------
             string[] registryNodes = { @"SOFTWARE\Classes\Wow6432Node\CLSID\", @"SOFTWARE\Classes\CLSID\" };
             foreach (String registryNode in registryNodes) {
-                using (RegistryKey wow6432node = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode)) {
+                using (RegistryKey clsidKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode)) {
                     // The whole CLSID subtree under the current user is deleted so the machine-wide
                     // registration is used instead.
                     RegistryKey wscriptKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(registryNode + "{B54F3741-5B07-11CF-A4B0-00AA004A55E8}");
