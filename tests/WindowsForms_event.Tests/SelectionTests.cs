@@ -46,11 +46,11 @@ namespace WindowsForms_event.Tests
                     Click(group, 25);
                     Assert.Equal(new[] { "MELVENIX Software License Manager", "MELVENIX Software Application Version Manager" }, Queue());
                     Assert.Equal("Status: 2 applications is selected for install/upgrade", status.Text);
-                    Assert.Equal(0, group.Nodes[0].StateImageIndex);
+                    Assert.Equal((int)nodePropProduct.iconIndex.unchecked_, group.Nodes[0].StateImageIndex);
 
                     Click(group, 25);
                     Assert.Equal(6, Queue().Length);
-                    Assert.Equal(1, group.StateImageIndex);
+                    Assert.Equal((int)nodePropProduct.iconIndex.checked_, group.StateImageIndex);
 
                     Click(group.Nodes[0], 100);
                     ListBox description = Field<ListBox>(page, "listBoxDescription");
